@@ -1,0 +1,65 @@
+using UnityEngine;
+
+/// <summary>
+/// Full-screen texture fade; starts opaque and fades in, and when faded out past 0.95 loads the
+/// requested level.
+/// </summary>
+public class FadeScript : MonoBehaviour 
+{
+    public float fadeSpeed = 0.3f;
+    public Texture2D fadeOutTexture;
+    public int drawDepth = -1000;
+    public int LevelToLoad = -1;
+    private string LevelString;
+    private float alpha = 1.0f;
+    private float fadeDir = -1;
+
+    private void OnGUI ()
+    {
+        // Runs per OnGUI call, which can happen several times a frame, so the fade can run faster
+        // than fadeSpeed per second.
+        alpha += fadeDir * fadeSpeed * Time.deltaTime;
+        alpha = Mathf.Clamp01(alpha);
+
+        Color color = GUI.color;
+        color.a = alpha;
+        GUI.color = color;
+        GUI.depth = drawDepth;
+        GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), fadeOutTexture);
+        // An index set by fadeOut(int) takes priority over a name; LevelToLoad of -1 means no
+        // index.
+        if(alpha >= 0.95f && LevelToLoad != -1)
+        {
+            Application.LoadLevel(LevelToLoad);
+        }
+        else if (alpha >= 0.95f && LevelString != null)
+        {
+            Application.LoadLevel(LevelString);
+        }
+    }
+
+    private void fadeIn()
+    {
+        fadeDir = -1;
+    }
+
+    private void fadeOut(int level)
+    {
+        LevelToLoad = level;
+        fadeDir = 1;
+    }
+
+    private void fadeOut(string level)
+    {
+        LevelString = level;
+        fadeDir = 1;
+    }
+
+	// Use this for initialization
+    private void Start()
+    {
+        alpha = 1;
+		fadeIn();
+	}
+
+}

@@ -57,7 +57,7 @@ public class ChainLightningScript : MonoBehaviour
         transform.Translate(direction * speed * Time.deltaTime, Space.World);
 	}
     
-    public void StartLightning(GameObject enemy, int damage, int jumps, int currentJumps, Transform previousTarget)
+    public void StartLightning(GameObject enemy, int damage, int jumps, int currentJumps = 0, Transform previousTarget = null)
     {
         di.damage = damage;
         di.isCritical = false;

@@ -171,8 +171,8 @@ public class FollowAndAttack : MonoBehaviour
             // The popup is placed in viewport coordinates (0..1), 0.1 above the enemy.
             Transform popup = Instantiate(Resources.Load<Transform>("Damage Popup"), popupPos, Quaternion.identity) as Transform;
             audio.PlayOneShot(DamageSFX);
-            // Non-critical SIMPLE damage keeps the popup's default colour.
-            if (di.type == CombatSystemScript.damageType.SIMPLE)
+            // Non-critical BASIC damage keeps the popup's default colour.
+            if (di.type == CombatSystemScript.damageType.BASIC)
             {
                 if (di.isCritical)
                 {

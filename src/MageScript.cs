@@ -220,7 +220,7 @@ public class MageScript : MonoBehaviour {
 		Vector3 PopupPos = Camera.main.WorldToViewportPoint(transform.position);
 		PopupPos.y += 0.1f;
 		Transform tmp = Instantiate (Resources.Load<Transform>("Damage Popup"), PopupPos, Quaternion.identity) as Transform;
-		if(di.type == CombatSystemScript.damageType.NORMAL)
+		if(di.type == CombatSystemScript.damageType.BASIC)
 		{
 			if(di.isCritical)
 			{

@@ -356,6 +356,7 @@ public class PlayerScript : MonoBehaviour
         // The decrement is applied before the Max clamp, so the timer never stays below zero for
         // more than the same frame.
         flaskPopupTimer = Mathf.Max(flaskPopupTimer -= Time.deltaTime, 0);
+        gainedHealthTimer = Mathf.Max(gainedHealthTimer - Time.deltaTime, 0);
     }
 
     void Dodge()
@@ -799,6 +800,7 @@ public class PlayerScript : MonoBehaviour
             case FlaskController.Flask.MOVEMENT_SPEED:
                 movementSpeedFlaskCount++;
                 baseSpeedMultiplier += 0.5f;
+                UpdateStats();
 
                 GUIText movementSpeedHUD = new GUIText();
                 flaskHUD.TryGetValue(flaskName, out movementSpeedHUD);
@@ -936,6 +938,10 @@ public class PlayerScript : MonoBehaviour
         GUIDisplay guiDisp = new GUIDisplay();
         guiDisp.DrawRectangle(new Rect(331, 622.08f, 361, 120), new Color(0.0f, 0.0f, 0.0f, 0.5f));
         guiDisp.DrawFloatingHealth(healthBarRect, health, maxHealth, 341, healthBarRect.height - 4);
+        if (gainedHealthTimer > 0.0f)
+        {
+            guiDisp.DrawFloatingGainedHealth(healthBarRect, health, maxHealth, 341, healthBarRect.height - 4, gainedHealthTimer / 2);
+        }
         healthBarRect.y -= 1;
         guiDisp.DrawOutline(healthBarRect, healthMessage, Color.black, Color.white, 16);
 

@@ -141,7 +141,7 @@ public class Spawner : MonoBehaviour {
             Transform tmp = Instantiate (Resources.Load<Transform>("Damage Popup"), PopupPos, Quaternion.identity) as Transform;
 
             //if normal damage
-            if(di.type == CombatSystemScript.damageType.NORMAL)
+            if(di.type == CombatSystemScript.damageType.BASIC)
             {
                 //if critical
                 if(di.isCritical)

@@ -91,7 +91,7 @@ public class Spider : MonoBehaviour {
 	#endregion
 	
 	#region Update - called once per frame
-	void Update () {
+	public void Update () {
 		
 		// stun check
 		// decrements the stun timer
@@ -267,7 +267,7 @@ public class Spider : MonoBehaviour {
 		
 	    // check to see if it's regular damage or an elemental effect
 	    // if it's regular damage, it uses the regular SFX and particles
-		if (di.type == CombatSystemScript.damageType.NORMAL) {
+		if (di.type == CombatSystemScript.damageType.BASIC) {
 			
 		if(di.isCritical){ // if it's a crit
 				

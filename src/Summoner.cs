@@ -295,7 +295,7 @@ public class Summoner : MonoBehaviour {
 		bool blocked = false;
 		
 		// same as the spider, here we check the damage type for appropriate effects and color coded damage popups
-		if(di.type == CombatSystemScript.damageType.NORMAL) {
+		if(di.type == CombatSystemScript.damageType.BASIC) {
 			//if it is not currently guarding
 			if(!Guard && !isStunned){ //its blocked, take half damage
 				// Blocking applies when the summoner is neither guarding nor stunned; integer

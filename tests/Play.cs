@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +46,14 @@ static class Play
         Frames(1);
         return player;
     }
+
+    // A field of a script that it keeps to itself.
+    public static T Get<T>(object target, string field) =>
+        (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+
+    // The untagged objects in play with this name.
+    public static List<GameObject> Named(string name) =>
+        GameObject.FindGameObjectsWithTag("Untagged").Where(g => g.name == name).ToList();
 
     public static IEnumerable<string> Texts => Engine.Drawn.Select(d => d.Text);
 

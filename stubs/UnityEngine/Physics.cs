@@ -83,8 +83,9 @@ namespace UnityEngine
                     now.Add((a.collider, b.collider));
                     bool enter = !contacts.Contains((a.collider, b.collider));
                     bool trigger = a.collider.isTrigger || b.collider.isTrigger;
-                    Touch(a.collider, b.collider, enter, trigger);
+                    // Of the two, the object made later hears of the contact first.
                     Touch(b.collider, a.collider, enter, trigger);
+                    Touch(a.collider, b.collider, enter, trigger);
                 }
             contacts = now;
         }

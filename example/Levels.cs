@@ -179,6 +179,7 @@ public static class Levels
     {
         GameObject stunned = Child(creature, "StunnedParticles", new Vector3(0, 2, 0));
         stunned.SetActive(false);
+        stunned.AddComponent<FixRotationScript>();
         return stunned;
     }
 
@@ -583,6 +584,7 @@ public static class Levels
     {
         GameObject ball = Thing("Lightning Ball", position + new Vector3(0, 2, 0));
         ball.AddComponent<LineRenderer>();
+        ball.AddComponent<LightningBolt>();
         return ball.AddComponent<LightningBallScript>();
     }
 

@@ -164,6 +164,7 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
         public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
+        public float GetFloat(string propertyName) => properties.TryGetValue(propertyName, out object v) ? (float)v : 0f;
     }
 
     public class Renderer : Component

@@ -410,6 +410,25 @@ public class PlayerRuleTests
     }
 
     [Fact]
+    public void ChainLightningStrikesTheEnemyHitThenJumpsToAnUnhitEnemyInRange()
+    {
+        PlayerScript player = Play.Arena();
+        FollowAndAttack first = SturdyEnemyInFront();
+        FollowAndAttack next = Levels.MeleeEnemy(Levels.At(0, -3.5f));
+        FollowAndAttack far = Levels.MeleeEnemy(Levels.At(0, -9f));
+        player.chainLightningStacks = 4;
+        Play.Frames(1);
+        Play.Press("Attack");
+        int hit = Play.Get<int>(first, "health");
+        Play.Seconds(0.5f);
+        Assert.True(Play.Get<int>(first, "health") < hit);
+        Assert.True(Play.Get<int>(next, "health") < 5);
+        Assert.NotNull(next.GetComponent<HitByLightning>());
+        Assert.Equal(5, Play.Get<int>(far, "health"));
+        Assert.Contains(Engine.Drawn, d => d.Kind == "GUIText" && (d.Color.r, d.Color.g, d.Color.b) == (0f, 1f, 1f));
+    }
+
+    [Fact]
     public void TheLightningRingFollowsThePlayerAndHitsEnemiesInItsRadiusTwiceASecond()
     {
         PlayerScript player = Play.Arena();

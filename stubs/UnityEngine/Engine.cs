@@ -194,8 +194,6 @@ namespace UnityEngine
         public Rect Rect;
         public Color Color;
         public int FontSize;
-
-        public override string ToString() => $"{Kind} \"{Text}\" at {Rect}";
     }
 
     internal static class Copier

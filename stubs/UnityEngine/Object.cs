@@ -78,10 +78,8 @@ namespace UnityEngine
         public GUIText guiText => owner.guiText;
 
         public T GetComponent<T>() where T : Component => owner.GetComponent<T>();
-        public Component GetComponent(string type) => owner.GetComponent(type);
         public T[] GetComponents<T>() where T : Component => owner.GetComponents<T>();
         public T GetComponentInParent<T>() where T : Component => owner.GetComponentInParent<T>();
-        public T GetComponentInChildren<T>() where T : Component => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() where T : Component => owner.GetComponentsInChildren<T>();
 
         public void SendMessage(string methodName) => owner.SendMessage(methodName);

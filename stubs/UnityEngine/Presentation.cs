@@ -154,7 +154,7 @@ namespace UnityEngine
 
         internal Material() { }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             shader = source.shader;
             color = source.color;
@@ -200,8 +200,8 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         public Vector3[] positions = new Vector3[0];
-        public float startWidth, endWidth;
-        public Color startColor = Color.white, endColor = Color.white;
+        internal float startWidth, endWidth;
+        internal Color startColor = Color.white, endColor = Color.white;
 
         public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }

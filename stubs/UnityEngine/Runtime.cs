@@ -20,7 +20,7 @@ namespace UnityEngine
         internal static readonly HashSet<string> down = new HashSet<string>();
 
         // Off the screen until the host moves it.
-        public static Vector3 mousePosition { get; internal set; } = new Vector3(-1, -1, 0);
+        internal static Vector3 mousePosition { get; set; } = new Vector3(-1, -1, 0);
 
         public static float GetAxisRaw(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
@@ -47,7 +47,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+        internal static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 
     public static class RenderSettings

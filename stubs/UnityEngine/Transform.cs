@@ -16,7 +16,7 @@ namespace UnityEngine
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
 
-        public Quaternion localRotation
+        internal Quaternion localRotation
         {
             get { return local; }
             set { local = value.Normalized(); }

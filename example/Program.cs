@@ -6,7 +6,7 @@ using UnityEngine;
 // The start of the game: plays the host's part. Each line of standard input holds axis settings
 // (Horizontal=1, held until set again), buttons or keys pressed on the line's first frame (Attack,
 // Interact, Dodge, Ability, Escape), optionally mouse=x,y, and a number of frames to run (default 1)
-// at 1/60 s. After each line it prints what the screen shows.
+// at 1/60 s. After each line it prints the texts on screen with their position, size and colour.
 public static class Program
 {
     public static void Main()
@@ -47,7 +47,7 @@ public static class Program
             }
             foreach (var text in Engine.Drawn.Where(d => !string.IsNullOrEmpty(d.Text) && d.Kind != "Texture" && OnScreen(d.Rect))
                          .GroupBy(d => d.Text).Select(g => g.Last()))
-                Console.WriteLine($"  \"{text.Text}\" at ({text.Rect.x:0}, {text.Rect.y:0})");
+                Console.WriteLine($"  \"{text.Text}\" at ({text.Rect.x:0}, {text.Rect.y:0}), size {text.FontSize}, {Hex(text.Color)}");
             if (Engine.QuitRequested)
             {
                 Console.WriteLine("Quit");
@@ -55,6 +55,8 @@ public static class Program
             }
         }
     }
+
+    static string Hex(Color c) => $"#{(int)(c.r * 255):X2}{(int)(c.g * 255):X2}{(int)(c.b * 255):X2}";
 
     static bool OnScreen(Rect r) => r.x >= 0 && r.y >= 0 && r.x <= Screen.width && r.y <= Screen.height;
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine, written for this project (not Unity's code): the base object with
-// Instantiate and Destroy, components, behaviours and the SerializeField mark.
+// Instantiate and Destroy, components, behaviours, and the mark of a field that copies keep.
 using System;
 
 namespace UnityEngine
@@ -100,7 +100,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
+    internal sealed class SerializeField : Attribute
     {
     }
 }

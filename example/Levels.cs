@@ -58,6 +58,7 @@ public static class Levels
         MeleeEnemy(At(5, 12));
         Place(Flock("Flock", 5).gameObject, At(12, -12));
         Summoner(At(-16, 14));
+        Summoner(At(15, -14));
 
         BossDoor door = BossDoor(At(0, 40));
         Transform center = new GameObject("Hub Center").transform;
@@ -381,6 +382,7 @@ public static class Levels
     public static GameObject Mage(string name) => Prefab(name, () =>
     {
         GameObject mage = Creature(name, Vector3.zero, "necromancer", 20f, 1);
+        mage.rigidbody.drag = 1f;
         Clips(mage, ("Up", 0.5f, false), ("Death2", 1f, false), ("Magic Attack3", 4f, false),
             ("Walk", 1f, true), ("Idle2", 1f, true), ("Sits", 1f, true));
         MageScript script = mage.AddComponent<MageScript>();
@@ -402,6 +404,7 @@ public static class Levels
     public static Summoner Summoner(Vector3 position)
     {
         GameObject summoner = Creature("Summoner", position, "Body", 20f, 1);
+        summoner.rigidbody.drag = 1f;
         Child(summoner, "rig");
         Clips(summoner, ("idle", 1f, true), ("attack1", 1f, false), ("combat_idle", 1f, true),
             ("walk", 1f, true), ("death", 1.9f, false), ("block_hit", 0.5f, false));

@@ -31,6 +31,17 @@ public class EnemyTests
         Play.Seconds(0.4f);
         Assert.Equal(18, player.health);
 
+        // Knocked by a charge, it stays on the floor and comes back to hit again.
+        player.transform.position = enemy.transform.position + new Vector3(0, 0.55f, 4);
+        player.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
+        Play.Press("Ability");
+        Play.Seconds(0.5f);
+        Assert.True(enemy.isStunned);
+        for (int i = 0; i < 900 && player.health == 18; i++)
+            Play.Frames(1);
+        Assert.Equal(17, player.health);
+        Assert.Equal(0, enemy.transform.position.y);
+
         Random.seed = 3;
         enemy.SendMessage("ApplyDamage", Hit(5));
         Assert.NotEmpty(Play.Named("Coins(Clone)"));
@@ -80,14 +91,23 @@ public class EnemyTests
             Assert.Equal(kind == "Ice Mage", player.Slowed);
         }
 
+        // A mage flees past its flee range and comes to rest there, then the player runs it down.
         PlayerScript target = Play.Arena();
         MageScript fleeing = Levels.Place(Levels.Mage("Necromancer"), Levels.At(0, -3)).GetComponent<MageScript>();
-        Play.Seconds(1.5f);
-        Assert.True(Distance(fleeing, target) > 4f);
-        fleeing.SendMessage("ApplyDamage", Hit(15));
-        Play.Frames(1);
-        Assert.DoesNotContain("0/15", Play.Texts);
-        Play.Seconds(1.1f);
+        Play.Seconds(4);
+        Assert.InRange(Distance(fleeing, target), 5f, 8f);
+        Assert.True(fleeing.rigidbody.velocity.magnitude < 0.3f);
+        target.health = 1000;
+        for (int i = 0; i < 1800 && fleeing != null; i++)
+        {
+            Vector3 away = fleeing.transform.position - target.transform.position;
+            away.y = 0;
+            Engine.SetAxis("Horizontal", away.magnitude > 1.5f ? -away.normalized.x : 0);
+            Engine.SetAxis("Vertical", away.magnitude > 1.5f ? -away.normalized.z : 0);
+            if (away.magnitude <= 1.5f && i % 30 == 0)
+                Engine.Press("Attack");
+            Play.Frames(1);
+        }
         Assert.True(fleeing == null);
     }
 
@@ -115,6 +135,24 @@ public class EnemyTests
         GameObject summoned = Assert.Single(Enemies("FireMage"));
         Assert.True(mage == null);
         Assert.Equal(Levels.At(2, -8), summoned.transform.position);
+
+        // Too close, she backs off and holds still; left behind, she follows back into range.
+        player = Play.Arena();
+        summoner = Levels.Summoner(Levels.At(0, -2));
+        float nearest = float.MaxValue;
+        for (int i = 0; i < 900; i++)
+        {
+            Engine.SetAxis("Vertical", i >= 240 && i < 420 ? 1 : 0);
+            Play.Frames(1);
+            nearest = Mathf.Min(nearest, Distance(summoner, player));
+            if (i == 239 || i == 899)
+            {
+                Assert.InRange(Distance(summoner, player), 3f, 11f);
+                Assert.True(summoner.rigidbody.velocity.magnitude < 0.3f);
+            }
+        }
+        Assert.True(nearest > 2f);
+        Assert.True(summoner.transform.position.z < Levels.At(0, 2).z);
     }
 
     [Fact]

@@ -397,5 +397,13 @@ public class LevelTests
         Engine.SetMouse(screen.x, screen.y);
         Play.Frames(1);
         Assert.True(spider == null);
+
+        // The ray passes through a flock's trigger area to the spider in it.
+        Flocking flock = Levels.Place(Levels.Flock("Flock", 5).gameObject, Levels.At(0, 8)).GetComponent<Flocking>();
+        Play.Frames(1);
+        screen = Camera.main.WorldToScreenPoint(flock.Boids[0].collider.bounds.center);
+        Engine.SetMouse(screen.x, screen.y);
+        Play.Frames(1);
+        Assert.Equal(4, flock.Boids.Count(b => b != null));
     }
 }

@@ -128,7 +128,8 @@ namespace UnityEngine
             foreach (ParticleSystem p in Components<ParticleSystem>()) p.Advance(deltaTime);
         }
 
-        // OnMouseOver goes to the nearest collider that the ray through the mouse meets.
+        // OnMouseOver goes to the nearest solid collider that the ray through the mouse meets; trigger
+        // areas let the ray through.
         static void MouseOver()
         {
             Camera camera = Camera.main;
@@ -138,7 +139,7 @@ namespace UnityEngine
             Vector3 direction = camera.ScreenRay(mouse);
             Collider nearest = null;
             float nearestDistance = float.MaxValue;
-            foreach (Collider c in Components<Collider>().Where(c => c.enabled))
+            foreach (Collider c in Components<Collider>().Where(c => c.enabled && !c.isTrigger))
             {
                 float distance = c.bounds.Raycast(camera.transform.position, direction);
                 if (distance >= 0 && distance < nearestDistance)

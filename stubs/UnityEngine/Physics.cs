@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine, written for this project (not Unity's code): plain physics. Free
-// bodies fall and move by their velocity; overlapping colliders get trigger or collision messages.
-// No bounce and no push-out.
+// bodies fall, are slowed by their drag and move by their velocity, resting on the floor (y = 0);
+// overlapping colliders get trigger or collision messages. No bounce and no push-out.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -14,6 +14,7 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public float mass = 1f;
+        public float drag;
         public RigidbodyConstraints constraints;
 
         // A force over one fixed step.
@@ -67,7 +68,14 @@ namespace UnityEngine
                     continue;
                 if (body.useGravity)
                     body.velocity.y -= Gravity * deltaTime;
-                body.transform.position += body.velocity * deltaTime;
+                body.velocity *= 1f / (1f + body.drag * deltaTime);
+                Vector3 position = body.transform.position + body.velocity * deltaTime;
+                if (position.y < 0)
+                {
+                    position.y = 0;
+                    body.velocity.y = Mathf.Max(body.velocity.y, 0);
+                }
+                body.transform.position = position;
             }
 
             var colliders = live.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled)

@@ -147,9 +147,9 @@ public class BossScript : MonoBehaviour
 		transform.LookAt(player.transform.position);
 		if (distanceToPlayer > 3f)
 		{
-			// Velocity is scaled by deltaTime, so at 60 fps the speed is about 35 / 60 ≈ 0.58
-			// units per second along the unnormalized toPlayer.
-			rigidbody.velocity = toPlayer * moveSpeed * Time.deltaTime;
+			// At any frame rate the speed is about 35 / 60 ≈ 0.58 units per second along the
+			// unnormalized toPlayer.
+			rigidbody.velocity = toPlayer * moveSpeed / 60.0f;
 		}
 		if (summonTimer == 0)
 		{

@@ -65,7 +65,7 @@ public class FollowAndAttack : MonoBehaviour
         float distance_to_player = Vector3.Distance(transform.position, player.transform.position); //Distance to player
         attack_timer += Time.deltaTime;
 
-        if(!isStunned)
+        if(!isStunned && !isDead)
         {
             TurnTo();
 
@@ -113,9 +113,9 @@ public class FollowAndAttack : MonoBehaviour
         direction_to_player = player.transform.position;
         direction_to_player.y = transform.position.y; // Keep our height level
         Vector3 direction = direction_to_player - transform.position;
-        // Speed scales with distance and frame time: 10 units away at 60 fps gives 10 * 20 / 60 ≈
-        // 3.3 units/s, slowing as the enemy closes in.
-        rigidbody.velocity = direction * 20.0f * Time.deltaTime;
+        // Speed scales with distance, at any frame rate: 10 units away gives 10 * 20 / 60 ≈ 3.3
+        // units/s, slowing as the enemy closes in.
+        rigidbody.velocity = direction * 20.0f / 60.0f;
     }
 		
 	void TurnTo() { //Face player
@@ -170,7 +170,6 @@ public class FollowAndAttack : MonoBehaviour
             popupPos.y = popupPos.y + .10f;
             // The popup is placed in viewport coordinates (0..1), 0.1 above the enemy.
             Transform popup = Instantiate(Resources.Load<Transform>("Damage Popup"), popupPos, Quaternion.identity) as Transform;
-            audio.PlayOneShot(DamageSFX);
             // Non-critical BASIC damage keeps the popup's default colour.
             if (di.type == CombatSystemScript.damageType.BASIC)
             {

@@ -108,8 +108,8 @@ public class MageScript : MonoBehaviour {
 
 		attack_cooldown = Mathf.Max(attack_cooldown - Time.deltaTime, 0.0f);
 
-		// Stunned mages and mages playing the get-up animation neither turn nor act.
-		if(isStunned == false && !animation.IsPlaying("Up")) {
+		// Stunned or dead mages and mages playing the get-up animation neither turn nor act.
+		if(isStunned == false && !isDead && !animation.IsPlaying("Up")) {
 			TurnTo();
 			if(animation.IsPlaying("Magic Attack3")) {
 				// The charge is clamped to attack_duration so the equality check below is hit
@@ -214,6 +214,8 @@ public class MageScript : MonoBehaviour {
 	}
 	
 	void ApplyDamage(CombatSystemScript.DamageInfo di) {
+		// A mage that is already dying takes no more hits, drops and summoner calls.
+		if(isDead) return;
 
 		// The popup is placed in viewport space, 0 to 1, so the 0.1 offset is a tenth of the
 		// screen height.

@@ -3,7 +3,7 @@ using UnityEngine;
 public class RingOfLightningScript : MonoBehaviour
 {
 	private Vector3 rotateVelocity;
-	private float cooldown = 0.5f, timer;
+	private float cooldown = 0.5f, timer, hitTime;
 	private GameObject parent;
 	CombatSystemScript.DamageInfo di;
 	
@@ -30,24 +30,21 @@ public class RingOfLightningScript : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if(timer == 0)
-		{
-			timer = cooldown;
-		}
-		
 		transform.position = parent.collider.bounds.center;
 		transform.Rotate(rotateVelocity * Time.deltaTime);
 		
-		// The timer is clamped at 0 so the exact checks can hit it. It stays 0 until the next
-		// Update resets it, so enemies are hit about every 0.5 s.
+		// The timer is clamped at 0 so the exact checks can hit it. It stays 0 until a physics
+		// step hits, so enemies are hit every 0.5 s whatever the frame rate.
 		timer = Mathf.Max(0, timer - Time.deltaTime);
 	}
 	
-	//Hits enemies
+	//Hits enemies: each enemy inside on the physics step that finds the timer at 0
 	void OnTriggerStay (Collider other)
 	{
-		if(timer == 0 && other.gameObject.tag == "Enemy")
+		if((timer == 0 || Time.time == hitTime) && other.gameObject.tag == "Enemy")
 		{
+			timer = cooldown;
+			hitTime = Time.time;
 			other.gameObject.SendMessage("ApplyDamage", di);
 			Instantiate(Resources.Load("Lightning Hit Effect"), other.bounds.center, Quaternion.identity);
 		}

@@ -185,9 +185,8 @@ public class Spider : MonoBehaviour {
 				
 				flocking = true;
 				
-				// This test is true unless both clips are playing at once, so Run can replace an
-				// Attack animation that is still playing.
-				if(!animation.IsPlaying("Attack") || !animation.IsPlaying("Death")){
+				// Run does not replace an Attack or Death animation that is still playing.
+				if(!animation.IsPlaying("Attack") && !animation.IsPlaying("Death")){
 					// set the speed to be a little faster
 					animation["Run"].speed = 2f;
 					
@@ -198,8 +197,8 @@ public class Spider : MonoBehaviour {
 				// face the player
 				TurnTo();
 				
-				// Add the force - magic number
-				Vector3 force = velocity*75*Time.deltaTime;
+				// Add the force - magic number, the same at any frame rate
+				Vector3 force = velocity*75/60.0f;
 				
 				// apply the force
 				rigidbody.velocity = (force);
@@ -423,9 +422,11 @@ public class Spider : MonoBehaviour {
 	
 	#region OnMouseOver - This is for making the enemies in the Dev level die
 	void OnMouseOver() {
-		// Any mouse hover destroys the spider immediately and skips both the loot rolls and the
-		// flock clean-up.
-		Destroy(gameObject);
+		// A mouse hover kills the spider through its own death, with the loot rolls and the flock
+		// clean-up.
+		CombatSystemScript.DamageInfo di = new CombatSystemScript.DamageInfo();
+		di.damage = health;
+		ApplyDamage(di);
 	}
 	#endregion
 	

@@ -14,6 +14,22 @@ public class EnemyTests
 
     static float Distance(Component a, Component b) => Vector3.Distance(a.transform.position, b.transform.position);
 
+    // How far an enemy that make places chases the player in half a second of frames this long.
+    static float HalfSecondChase(System.Func<Component> make, float frame)
+    {
+        Play.Arena();
+        Component enemy = make();
+        Play.Frames(2);
+        Vector3 start = enemy.transform.position;
+        for (int i = 0; i < (int)System.Math.Round(0.5f / frame); i++)
+            Engine.Step(frame);
+        return Vector3.Distance(start, enemy.transform.position);
+    }
+
+    // The chase covers the same ground at 30 and at 120 frames a second.
+    static void ChasesAsFastAtAnyFrameRate(System.Func<Component> make) =>
+        Assert.InRange(HalfSecondChase(make, 1 / 30f) / HalfSecondChase(make, 1 / 120f), 0.85f, 1.15f);
+
     [Fact]
     public void MeleeEnemyChasesAttacksOnItsCooldownAndDiesWithDrops()
     {
@@ -42,13 +58,20 @@ public class EnemyTests
         Assert.Equal(17, player.health);
         Assert.Equal(0, enemy.transform.position.y);
 
+        // Killed with the player out of reach, it plays its death and neither chases nor turns.
+        player.transform.position = enemy.transform.position + new Vector3(0, 0.55f, 4);
+        Quaternion facing = enemy.transform.rotation;
         Random.seed = 3;
         enemy.SendMessage("ApplyDamage", Hit(5));
         Assert.NotEmpty(Play.Named("Coins(Clone)"));
         Play.Frames(1);
         Assert.DoesNotContain("0/5", Play.Texts);
+        Assert.True(enemy.animation.IsPlaying("Death"));
+        Assert.Equal(facing, enemy.transform.rotation);
         Play.Seconds(1.1f);
         Assert.True(enemy == null);
+
+        ChasesAsFastAtAnyFrameRate(() => Levels.MeleeEnemy(Levels.At(0, -8)));
     }
 
     [Fact]
@@ -75,6 +98,8 @@ public class EnemyTests
         Assert.True(flock == null);
         Play.Seconds(1.2f);
         Assert.Single(GameObject.FindGameObjectsWithTag("IgnoreProjectiles"), g => g.name == "Flock");
+
+        ChasesAsFastAtAnyFrameRate(() => Levels.Place(Levels.Spider().gameObject, Levels.At(0, -8)).GetComponent<Spider>());
     }
 
     [Fact]
@@ -109,6 +134,14 @@ public class EnemyTests
             Play.Frames(1);
         }
         Assert.True(fleeing == null);
+
+        // Hits on a mage that is already dying drop nothing more.
+        Play.Arena();
+        MageScript dying = Levels.Place(Levels.Mage("Necromancer"), Levels.At(0, -10)).GetComponent<MageScript>();
+        Play.Frames(1);
+        for (int i = 0; i < 20; i++)
+            dying.SendMessage("ApplyDamage", Hit(100));
+        Assert.True(Play.Named("Coins(Clone)").Count <= 1 && Play.Named("Health Globe(Clone)").Count <= 1);
     }
 
     [Fact]
@@ -216,6 +249,8 @@ public class EnemyTests
         Assert.Equal(BossScript.states.DYING, boss.currentState);
         Play.Seconds(1);
         Assert.True(Vector3.Distance(rock, exit.transform.FindChild("Rock Door").position) > 0.9f);
+
+        ChasesAsFastAtAnyFrameRate(() => Levels.Boss(Levels.At(0, -7)));
     }
 }
 

@@ -395,7 +395,7 @@ public class LevelTests
         Play.Frames(2);
         Assert.False(spider == null);
         Engine.SetMouse(screen.x, screen.y);
-        Play.Frames(1);
+        Play.Seconds(0.5f);
         Assert.True(spider == null);
 
         // The ray passes through a flock's trigger area to the spider in it.
@@ -403,7 +403,7 @@ public class LevelTests
         Play.Frames(1);
         screen = Camera.main.WorldToScreenPoint(flock.Boids[0].collider.bounds.center);
         Engine.SetMouse(screen.x, screen.y);
-        Play.Frames(1);
-        Assert.Equal(4, flock.Boids.Count(b => b != null));
+        Play.Seconds(0.5f);
+        Assert.Equal(4, flock.Boids.Count);
     }
 }

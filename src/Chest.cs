@@ -104,11 +104,8 @@ public class Chest : MonoBehaviour
 			else if (open || playerStats.gold < amount)
 			{
 				chestFailTimer = chestFailCooldown;
-				// The volume is restored right after, so only this one-shot plays quieter.
-				float bigSoundVolume = audio.volume;
-				audio.volume = 0.25f;
-				audio.PlayOneShot(negative);
-				audio.volume = bigSoundVolume;
+				// Only this one-shot plays quieter.
+				audio.PlayOneShot(negative, 0.25f);
 			}
 		}
 	}

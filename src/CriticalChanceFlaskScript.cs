@@ -76,7 +76,7 @@ public class CriticalChanceFlaskScript : MonoBehaviour {
 
     void OnGUI() {
         if (used) {
-            GUIStyle myStyle = GUI.skin.GetStyle("Label");
+            GUIStyle myStyle = new GUIStyle(GUI.skin.GetStyle("Label"));
             myStyle.alignment = TextAnchor.MiddleCenter;
             myStyle.normal.textColor = Color.white;
             myStyle.fontSize = 16;

@@ -32,12 +32,15 @@ public class DamagePopupScript : MonoBehaviour
 	void OnGUI()
 	{
 		Vector3 nPos;
-		// The drift is scaled by deltaTime but runs in OnGUI, so it happens once per GUI event,
-		// which can be several times per frame.
+		// The drift is scaled by deltaTime and made on the repaint event only, once a frame,
+		// though OnGUI can run several times a frame.
 		nPos = new Vector3(transform.position.x + horizontalOffset * Time.deltaTime, transform.position.y + scrollSpeed * Time.deltaTime, transform.position.z);
 
-		transform.position = nPos;
-		// Alpha is 1 - delay/timer when textTimer is 1; for example, at 0.5 s in, alpha is 0.5.
-		guiText.color = new Color(basicColor.r, basicColor.g, basicColor.b, textTimer - (textDelay / textTimer));
+		if (Event.current.type == EventType.Repaint)
+		{
+			transform.position = nPos;
+		}
+		// Alpha is 1 - delay/timer; for example, halfway through textTimer, alpha is 0.5.
+		guiText.color = new Color(basicColor.r, basicColor.g, basicColor.b, 1 - (textDelay / textTimer));
 	}
 }

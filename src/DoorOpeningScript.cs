@@ -140,7 +140,8 @@ public class DoorOpeningScript : MonoBehaviour
         {
             if (OpenRatio > 0)
             {
-                if (audio.isPlaying == false)
+                // No restart in the last 0.05, where the sound is cut below.
+                if (audio.isPlaying == false && OpenRatio >= 0.05f)
                 {
                     audio.Play();
                 }

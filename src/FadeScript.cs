@@ -16,9 +16,12 @@ public class FadeScript : MonoBehaviour
 
     private void OnGUI ()
     {
-        // Runs per OnGUI call, which can happen several times a frame, so the fade can run faster
-        // than fadeSpeed per second.
-        alpha += fadeDir * fadeSpeed * Time.deltaTime;
+        // OnGUI can run several times a frame; the fade advances on the repaint event only, so it
+        // runs at fadeSpeed per second.
+        if (Event.current.type == EventType.Repaint)
+        {
+            alpha += fadeDir * fadeSpeed * Time.deltaTime;
+        }
         alpha = Mathf.Clamp01(alpha);
 
         Color color = GUI.color;

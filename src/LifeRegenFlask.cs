@@ -64,7 +64,7 @@ public class LifeRegenFlask : MonoBehaviour {
 
 	void OnGUI() {
 		if(used){
-			GUIStyle style = GUI.skin.GetStyle("Label");
+			GUIStyle style = new GUIStyle(GUI.skin.GetStyle("Label"));
 			style.alignment = TextAnchor.MiddleCenter;
 			style.normal.textColor = Color.white;
 			style.fontSize = 16;

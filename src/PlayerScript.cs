@@ -947,7 +947,7 @@ public class PlayerScript : MonoBehaviour
 
         healthBarRect.y -= 16;
 
-        guiDisp.DrawPercentageBar(healthBarRect, abilityCooldown - abilityTimer, abilityCooldown, Screen.width / 3, healthBarRect.height - 24, new Color(0.9f, 0.9f, 0.9f, 0.75f));
+        guiDisp.DrawPercentageBar(healthBarRect, abilityCooldown - abilityTimer, abilityCooldown, 341, healthBarRect.height - 24, new Color(0.9f, 0.9f, 0.9f, 0.75f));
 
         GUIStyle goldIconStyle = new GUIStyle();
         goldIconStyle.onNormal.background = goldCoinTexture;
@@ -1024,20 +1024,13 @@ public class PlayerScript : MonoBehaviour
             // the first slow onward.
             if (SlowTime == SlowReset)
             {
-                float tempVol = audio.volume;
-                // The volume is lowered only while the clip is queued and then restored.
-                audio.volume = 0.4f;
-                audio.PlayOneShot(FreezeClip);
-                audio.volume = tempVol;
+                audio.PlayOneShot(FreezeClip, 0.4f);
             }
             SlowTime -= Time.deltaTime;
             baseMaterial.shader = Shader.Find("FX/Diamond");
             if (SlowTime <= 0)
             {
-                float tempVol = audio.volume;
-                audio.volume = 0.4f;
-                audio.PlayOneShot(IceBreakClip);
-                audio.volume = tempVol;
+                audio.PlayOneShot(IceBreakClip, 0.4f);
                 baseMaterial.shader = baseShader;
 
                 Slowed = false;

@@ -128,10 +128,7 @@ public class SpecialChest : MonoBehaviour
 				OpenChest();
 			else 
 			{
-				float temp = audio.volume;
-				audio.volume = 0.25f;
-				audio.PlayOneShot(negative);
-				audio.volume = temp;
+				audio.PlayOneShot(negative, 0.25f);
 			}
 		}
 	}

@@ -237,8 +237,8 @@ public class Summoner : MonoBehaviour {
 	/// spawn point; names that match none of them keep the previous CurSpawnType.
 	/// </summary>
 	void SummonEnemies(GameObject type) {
-		// If the Summoner is not on Cool Down
-		if(SummonTimer < 0){
+		// If the Summoner is not on Cool Down, nor still summoning the last one
+		if(SummonTimer < 0 && !Summon){
 			// Check to make sure it is alive
 			if (health > 0) {
 				animation.Play("attack1");

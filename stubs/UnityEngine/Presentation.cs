@@ -61,6 +61,26 @@ namespace UnityEngine
         public int fontSize;
         public GUIStyleState normal = new GUIStyleState();
         public GUIStyleState onNormal = new GUIStyleState();
+
+        public GUIStyle() { }
+
+        // A copy: changing it leaves the other style as it was.
+        public GUIStyle(GUIStyle other)
+        {
+            alignment = other.alignment;
+            fontSize = other.fontSize;
+            normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
+            onNormal = new GUIStyleState { textColor = other.onNormal.textColor, background = other.onNormal.background };
+        }
+    }
+
+    public enum EventType { Repaint }
+
+    // The GUI event being handled: the frame step calls OnGUI once a frame, as the repaint.
+    public class Event
+    {
+        public static Event current { get; } = new Event();
+        public EventType type => EventType.Repaint;
     }
 
     public class GUISkin
@@ -274,6 +294,7 @@ namespace UnityEngine
 
         // A one-shot mixes in over the playing clip; nothing is heard here.
         public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
         internal void Advance(float deltaTime) { left = Math.Max(0f, left - deltaTime); }
     }

@@ -32,9 +32,7 @@ public class ArrowScript : MonoBehaviour {
         }
         else
         {
-            Vector3 direction_to_player = new Vector3(0, 0, 0);
-
-            direction_to_player = player.transform.position - transform.position;
+            Vector3 direction_to_player = player.transform.position - transform.position;
             Vector3 direction = direction_to_player.normalized;
 
             // The arrow homes while the player lies within about 75.5° (acos 0.25) of

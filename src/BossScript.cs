@@ -291,7 +291,7 @@ public class BossScript : MonoBehaviour
 		// the boss.
 		textPos.y += 0.1f;
 
-		Transform DamageText = Instantiate(Resources.Load<Transform>("Damage Popup"), textPos, Quaternion.identity) as Transform ;;
+		Transform DamageText = Instantiate(Resources.Load<Transform>("Damage Popup"), textPos, Quaternion.identity) as Transform;
 
 		if (di.type == CombatSystemScript.damageType.BASIC)
 		{

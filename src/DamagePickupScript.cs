@@ -23,7 +23,6 @@ public class DamagePickupScript : MonoBehaviour {
     {
         transform.Rotate(0, -90, 0);
         playerPos = GameObject.FindGameObjectWithTag("Player");
-        float moveupSpeed = 100;
         rigidbody.AddForce(0, 250, 0);
 	}
 	

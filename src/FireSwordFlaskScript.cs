@@ -23,7 +23,6 @@ public class FireSwordFlaskScript : MonoBehaviour {
     {
         transform.Rotate(0, -90, 0);
         playerPos = GameObject.FindGameObjectWithTag("Player");
-        float moveupSpeed = 100;
         // Twice the upward push of the other flasks, so this one pops higher.
         rigidbody.AddForce(0, 500, 0);
 	}

@@ -109,8 +109,7 @@ public class FollowAndAttack : MonoBehaviour
     {
         animation["Spider_walk"].speed = 3.0f;
         animation.Play("Spider_walk");
-        Vector3 direction_to_player = new Vector3(0,0,0);
-        direction_to_player = player.transform.position;
+        Vector3 direction_to_player = player.transform.position;
         direction_to_player.y = transform.position.y; // Keep our height level
         Vector3 direction = direction_to_player - transform.position;
         // Speed scales with distance, at any frame rate: 10 units away gives 10 * 20 / 60 ≈ 3.3
@@ -141,9 +140,7 @@ public class FollowAndAttack : MonoBehaviour
     {
         if (!isDead)
         {
-            Vector3 bottomleft = new Vector3(0, 0, 0);
-
-            bottomleft = Camera.main.WorldToScreenPoint(transform.position);
+            Vector3 bottomleft = Camera.main.WorldToScreenPoint(transform.position);
             // GUI coordinates grow downward, so the screen-space y is flipped.
             bottomleft.y = Screen.height - (bottomleft.y + 1);
             Rect r = new Rect(bottomleft.x - 55, bottomleft.y - 85, 60, 30);

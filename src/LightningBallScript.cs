@@ -28,7 +28,7 @@ public class LightningBallScript : MonoBehaviour {
 			for(int i = 1; i < 3; i++) {
 			    // Points 1 and 2 sit a third and two thirds of the way along, each jittered by up
 			    // to 0.2 units on every axis.
-			    Vector3 pos = Vector3.Lerp( transform.position, player.collider.bounds.center, ((float)i/(float)3));
+			    Vector3 pos = Vector3.Lerp( transform.position, player.collider.bounds.center, i / 3f);
 			    pos.x += Random.Range(-0.2f, 0.2f);
 				pos.y += Random.Range(-0.2f, 0.2f);
 				pos.z += Random.Range(-0.2f, 0.2f);

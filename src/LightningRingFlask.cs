@@ -22,7 +22,6 @@ public class LightningRingFlask : MonoBehaviour {
 
 
 
-		float spreadSpeed = 100f;
 		rigidbody.AddForce (0, 250, 0);
 	}
 

@@ -264,9 +264,6 @@ public class MageScript : MonoBehaviour {
 			isDead = true;
 			animation.Play("Death2");
 			
-			Vector3 pos = transform.position;
-			pos.y = 0.25f;
-			
 			// A 50% chance to drop 10 to 19 coins, since Random.Range with ints excludes the
 			// maximum.
 			if(Random.Range(0.0f, 1.0f) < 0.50f)
@@ -309,8 +306,7 @@ public class MageScript : MonoBehaviour {
 		if(!isDead)
 		{
 			// Where the obj actually is
-			Vector3 objLoc = new Vector3(0,0,0);
-			objLoc = Camera.main.WorldToScreenPoint(transform.position);
+			Vector3 objLoc = Camera.main.WorldToScreenPoint(transform.position);
 			// GUI coordinates start at the top, while screen coordinates start at the bottom, so y
 			// is flipped.
 			objLoc.y = Screen.height - (objLoc.y + 1);

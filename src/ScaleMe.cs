@@ -18,6 +18,6 @@ public class ScaleMe : MonoBehaviour {
         transform.Rotate(new Vector3(0.0f, 0.0f, 1.0f) * Time.deltaTime * scaleFactor * 15.0f);
         // Intensity builds on last frame's value, so it compounds frame by frame instead of
         // following a fixed curve.
-        GetComponent<Light>().intensity = (GetComponent<Light>().intensity * (scaleFactor / 30.0f) + 0.25f); ;
+        GetComponent<Light>().intensity = (GetComponent<Light>().intensity * (scaleFactor / 30.0f) + 0.25f);
 	}
 }

@@ -249,8 +249,7 @@ public class Spawner : MonoBehaviour {
 		if(!isDead)
 		{
 			// Where the obj actually is
-			Vector3 objLoc = new Vector3(0,0,0);
-			objLoc = Camera.main.WorldToScreenPoint(transform.position);
+			Vector3 objLoc = Camera.main.WorldToScreenPoint(transform.position);
 			objLoc.y = Screen.height - (objLoc.y + 1);
 			Rect box = new Rect(objLoc.x - 55, objLoc.y - 85, 70, 30);
 			

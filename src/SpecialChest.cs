@@ -59,7 +59,7 @@ public class SpecialChest : MonoBehaviour
 			flaskPos.y = 0.4f;
 			
 			//Spwans a random flask above the chest
-			Instantiate(flask[(int)Random.Range(0, flask.Count)], flaskPos, this.transform.rotation);
+			Instantiate(flask[Random.Range(0, flask.Count)], flaskPos, this.transform.rotation);
 			spawned = true;
 		}
 	}

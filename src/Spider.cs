@@ -70,14 +70,14 @@ public class Spider : MonoBehaviour {
 		player = GameObject.FindGameObjectWithTag ("Player");
 		
 		// Scale health depending on level and difficulty
-		int health_scale = (int)((float)max_health*health_scalar*(float)levelManager.current_difficulty);
+		int health_scale = (int)(max_health*health_scalar*levelManager.current_difficulty);
 		max_health += health_scale;
 		// Current health starts full only after max_health has been scaled, so the health bar
 		// reads n/n.
 		health = max_health;
 		
 		// Scale damage depending on level and difficulty
-		ratDamage += (int)((float)ratDamage*damage_scalar*(float)levelManager.current_difficulty);
+		ratDamage += (int)(ratDamage*damage_scalar*levelManager.current_difficulty);
 		
 		// Only a child named "Mesh" supplies the flinch material; without one, mesh stays null and
 		// the next line throws.
@@ -390,10 +390,9 @@ public class Spider : MonoBehaviour {
 			
 			
 			// find where on the world is in the screen
-			Vector3 pos = new Vector3(0,0,0);
 			// WorldToScreenPoint has y going upward, while GUI has y going downward, so the value
 			// is flipped on the next line.
-			pos = Camera.main.WorldToScreenPoint(transform.position);
+			Vector3 pos = Camera.main.WorldToScreenPoint(transform.position);
 			
 			// flips the y axis
 			pos.y = Screen.height - (pos.y + 1);

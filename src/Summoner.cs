@@ -300,7 +300,7 @@ public class Summoner : MonoBehaviour {
 			if(!Guard && !isStunned){ //its blocked, take half damage
 				// Blocking applies when the summoner is neither guarding nor stunned; integer
 				// division rounds odd damage down, so 5 becomes 2 and 1 becomes 0.
-				di.damage = (int)(di.damage/2);
+				di.damage = di.damage/2;
 				audio.volume = 0.2f;
 				audio.PlayOneShot(BlockSFX);
 				blocked = true;
@@ -383,8 +383,7 @@ public class Summoner : MonoBehaviour {
 	#region OnGUI - For updating the health bar
 	void OnGUI () {
 		if (health > 0){
-					Vector3 pos = new Vector3(0,0,0);
-		pos = Camera.main.WorldToScreenPoint(transform.position);
+		Vector3 pos = Camera.main.WorldToScreenPoint(transform.position);
 		pos.y = Screen.height - (pos.y + 1);
 		
 		Rect backRect = new Rect(pos.x-55, pos.y-85, 70, 30);

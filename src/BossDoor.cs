@@ -30,9 +30,9 @@ public class BossDoor : MonoBehaviour {
         if (openUp && Vector3.Distance (transform.position,openPosition) > 0.1)
         {
             // X jitters within ±0.1 of the start position each frame to shake the door.
-            float randowWiggle = Random.Range(startPosition.x - 0.1f, startPosition.x + 0.1f);
+            float randomWiggle = Random.Range(startPosition.x - 0.1f, startPosition.x + 0.1f);
 
-            Vector3 randomToPosition = new Vector3(randowWiggle, transform.position.y, transform.position.z);
+            Vector3 randomToPosition = new Vector3(randomWiggle, transform.position.y, transform.position.z);
             // Eases toward the target: at 60 fps each frame covers about 0.25 / 60 ≈ 0.4% of the
             // remaining distance.
             transform.position = Vector3.Lerp(randomToPosition, openPosition, Time.deltaTime * 0.25f);

@@ -21,8 +21,8 @@ public class CartMovement : MonoBehaviour
 		// Once within 0.5 of EndPos on z this sends fadeOut every frame, not just once.
 		if(gameObject.transform.position.z < EndPos.z + 0.5f)
 		{
-			GameObject Mian = GameObject.Find("Main Camera");
-			Mian.SendMessage("fadeOut","Hub And Teleporters");
+			GameObject mainCamera = GameObject.Find("Main Camera");
+			mainCamera.SendMessage("fadeOut","Hub And Teleporters");
 		}
 	}
 }

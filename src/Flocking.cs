@@ -150,11 +150,11 @@ public class Flocking : MonoBehaviour
 		// Once every spider is gone, any Summoner within SummonRaidus of the start point is asked
 		// to summon, and then the flock removes itself.
 		if(Boids.Count == 0){
-			GameObject[] spiders = GameObject.FindGameObjectsWithTag ("Enemy");
-			for(int i = 0; i<spiders.Length;i++){
-				if(spiders[i].name=="Summoner"){
-					if(Vector3.Distance(spiders[i].transform.position, StartPosition) < SummonRaidus)
-					spiders[i].SendMessage("SummonEnemies", gameObject);
+			GameObject[] enemies = GameObject.FindGameObjectsWithTag ("Enemy");
+			for(int i = 0; i<enemies.Length;i++){
+				if(enemies[i].name=="Summoner"){
+					if(Vector3.Distance(enemies[i].transform.position, StartPosition) < SummonRaidus)
+					enemies[i].SendMessage("SummonEnemies", gameObject);
 				}
 			}
 			Destroy(gameObject);

@@ -36,8 +36,8 @@ public class LevelControllerScript : MonoBehaviour {
 		// is equality.
 		if(keysPlaced == 6)
 		{
-			GameObject BossDoor = GameObject.Find("BossDoor");
-			BossDoor.SendMessage("OpenDoor");
+			GameObject bossDoor = GameObject.Find("BossDoor");
+			bossDoor.SendMessage("OpenDoor");
 		}
 	}
 }

@@ -27,19 +27,19 @@ public class LifestealEffectScript : MonoBehaviour {
 		transform.position = Vector3.Slerp(startPos, endPos, timer/lifetime);
 		
 		if(timer < lifetime/2){
-		Vector3 alpha = Vector3.zero;
+		Vector3 scale = Vector3.zero;
 		// Grows during the first half of the lifetime and shrinks during the second half, to a
 		// flatter 0.15 by 0.25 by 0.15.
-		alpha.x = Mathf.Lerp(0.3f,0.5f,timer/(lifetime/2));
-		alpha.y = Mathf.Lerp(0.3f,0.5f,timer/(lifetime/2));
-		alpha.z = Mathf.Lerp(0.3f,0.5f,timer/(lifetime/2));
-		gameObject.transform.localScale = alpha;
+		scale.x = Mathf.Lerp(0.3f,0.5f,timer/(lifetime/2));
+		scale.y = Mathf.Lerp(0.3f,0.5f,timer/(lifetime/2));
+		scale.z = Mathf.Lerp(0.3f,0.5f,timer/(lifetime/2));
+		gameObject.transform.localScale = scale;
 		} else {
-		Vector3 beta = Vector3.zero;
-		beta.x = Mathf.Lerp(0.5f,0.15f,(timer-lifetime/2)/(lifetime/2));
-		beta.y = Mathf.Lerp(0.5f,0.25f,(timer-lifetime/2)/(lifetime/2));
-		beta.z = Mathf.Lerp(0.5f,0.15f,(timer-lifetime/2)/(lifetime/2));
-		gameObject.transform.localScale = beta;			
+		Vector3 scale = Vector3.zero;
+		scale.x = Mathf.Lerp(0.5f,0.15f,(timer-lifetime/2)/(lifetime/2));
+		scale.y = Mathf.Lerp(0.5f,0.25f,(timer-lifetime/2)/(lifetime/2));
+		scale.z = Mathf.Lerp(0.5f,0.15f,(timer-lifetime/2)/(lifetime/2));
+		gameObject.transform.localScale = scale;			
 		}
 		// Alpha fades linearly from 1 to 0 over the lifetime.
 		renderer.material.SetColor("_TintColor", new Color(0.5f,1,0.5f,1-timer/lifetime));

@@ -123,17 +123,17 @@ public class MageScript : MonoBehaviour {
 					return;
 				}
 			} else {
-				float dist = (transform.position - player.transform.position).sqrMagnitude;
+				float sqrDistance = (transform.position - player.transform.position).sqrMagnitude;
 				// Aggro is latched on and never cleared, so a mage that has seen the player keeps
 				// following it.
-				if(dist <= aggro_range*aggro_range) { 
+				if(sqrDistance <= aggro_range*aggro_range) { 
 					aggro = true;
 				}
-				if(dist <= attackRange*attackRange && attack_cooldown == 0.0f) { 
+				if(sqrDistance <= attackRange*attackRange && attack_cooldown == 0.0f) { 
 					Attack ();
-				} else if(dist > aggro_range*aggro_range && aggro) {
+				} else if(sqrDistance > aggro_range*aggro_range && aggro) {
 					Follow ();
-				} else if(dist < flee_range*flee_range) {
+				} else if(sqrDistance < flee_range*flee_range) {
 					Flee();
 				}
 			}
@@ -184,29 +184,29 @@ public class MageScript : MonoBehaviour {
 	
 	void ShootProjectile() {
 		Vector3 spawnpos = collider.bounds.center + transform.forward;
-		Transform tmp = Instantiate (projectile, spawnpos, Quaternion.identity) as Transform;
+		Transform arrow = Instantiate (projectile, spawnpos, Quaternion.identity) as Transform;
 
 		if(IceMage)
 		{
 			// Projectile damage grows by 10% per difficulty level, truncated; base 4 at difficulty
 			// 3 gives 4 + 1 = 5.
-			tmp.GetComponent<IceArrow>().damage += (int)(tmp.GetComponent<IceArrow>().damage * damage_scalar * levelManager.current_difficulty);
-			tmp.GetComponent<IceArrow>().startDirection = transform.forward;
+			arrow.GetComponent<IceArrow>().damage += (int)(arrow.GetComponent<IceArrow>().damage * damage_scalar * levelManager.current_difficulty);
+			arrow.GetComponent<IceArrow>().startDirection = transform.forward;
 			audio.PlayOneShot (IceShootSFX);
 		}
 		else if(FireMage)
 		{
-			tmp.GetComponent<FireArrow>().damage += (int)(tmp.GetComponent<FireArrow>().damage * damage_scalar * levelManager.current_difficulty);
-			tmp.GetComponent<FireArrow>().startDirection = transform.forward;
+			arrow.GetComponent<FireArrow>().damage += (int)(arrow.GetComponent<FireArrow>().damage * damage_scalar * levelManager.current_difficulty);
+			arrow.GetComponent<FireArrow>().startDirection = transform.forward;
 			audio.PlayOneShot (FireShootSFX);
 		}
 		else
 		{
-			tmp.GetComponent<ArrowScript>().damage += (int)(tmp.GetComponent<ArrowScript>().damage * damage_scalar * levelManager.current_difficulty);
-			tmp.GetComponent<ArrowScript>().startDirection = transform.forward;
+			arrow.GetComponent<ArrowScript>().damage += (int)(arrow.GetComponent<ArrowScript>().damage * damage_scalar * levelManager.current_difficulty);
+			arrow.GetComponent<ArrowScript>().startDirection = transform.forward;
 		}
 		// The clone gets the prefab's name, so name checks elsewhere see no "(Clone)" suffix.
-		tmp.name = projectile.name;
+		arrow.name = projectile.name;
 		attack_cooldown = Random.Range(2.0f, 4.0f);
 		attack_charge = 0.0f;
 		animation.Play ("Idle2");
@@ -221,12 +221,12 @@ public class MageScript : MonoBehaviour {
 		// screen height.
 		Vector3 PopupPos = Camera.main.WorldToViewportPoint(transform.position);
 		PopupPos.y += 0.1f;
-		Transform tmp = Instantiate (Resources.Load<Transform>("Damage Popup"), PopupPos, Quaternion.identity) as Transform;
+		Transform popup = Instantiate (Resources.Load<Transform>("Damage Popup"), PopupPos, Quaternion.identity) as Transform;
 		if(di.type == CombatSystemScript.damageType.BASIC)
 		{
 			if(di.isCritical)
 			{
-				tmp.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.critColor;
+				popup.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.critColor;
 				Instantiate(Resources.Load ("Blood Effect"), collider.bounds.center + transform.forward * 0.5f, transform.rotation);
 				Instantiate(Resources.Load("Blood Effect"), collider.bounds.center + transform.forward * 0.5f, transform.rotation);
 				Instantiate(Resources.Load("Blood Effect"), collider.bounds.center + transform.forward * 0.5f, transform.rotation);
@@ -246,18 +246,18 @@ public class MageScript : MonoBehaviour {
 		}
 		else if(di.type == CombatSystemScript.damageType.LIGHTNING)
 		{
-			tmp.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.lightningColor;
+			popup.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.lightningColor;
 		}
 		else if(di.type == CombatSystemScript.damageType.FIRE)
 		{
-			tmp.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.fireColor;
+			popup.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.fireColor;
 		}
 		else if(di.type == CombatSystemScript.damageType.COLD)
 		{
-			tmp.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.coldColor;
+			popup.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.coldColor;
 		}
 		health -= di.damage;
-		tmp.guiText.text = di.damage.ToString();
+		popup.guiText.text = di.damage.ToString();
 		
 		if(health <= 0) {
 			health = 0;
@@ -316,10 +316,10 @@ public class MageScript : MonoBehaviour {
 			string healthBar = health.ToString() + "/" + max_health.ToString();
 			
 			// Draw outline and draw the floating bar
-			GUIDisplay temp = new GUIDisplay();
-			temp.DrawOutline(box, healthBar, Color.black, Color.white, 13);
+			GUIDisplay guiDisplay = new GUIDisplay();
+			guiDisplay.DrawOutline(box, healthBar, Color.black, Color.white, 13);
 			box.y += 25;
-			temp.DrawFloatingHealth(box, health, max_health, 110.0f, 6.0f);
+			guiDisplay.DrawFloatingHealth(box, health, max_health, 110.0f, 6.0f);
 		}
 	}
 	

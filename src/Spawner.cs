@@ -92,15 +92,15 @@ public class Spawner : MonoBehaviour {
 
             if (enemyType.name == "Necromancer" || enemyType.name == "FireMage" || enemyType.name == "Ice Mage")
             {
-                GameObject temp = Instantiate(enemyType, spawnPos, transform.rotation) as GameObject;
-                temp.name = enemyType.name;
-                temp.transform.parent = transform.parent;
+                GameObject spawned = Instantiate(enemyType, spawnPos, transform.rotation) as GameObject;
+                spawned.name = enemyType.name;
+                spawned.transform.parent = transform.parent;
 
                 // Mage types always spawn in pairs at the same spot and rely on physics to push
                 // them apart.
-                temp = Instantiate(enemyType, spawnPos, transform.rotation) as GameObject;
-                temp.name = enemyType.name;
-                temp.transform.parent = transform.parent;
+                spawned = Instantiate(enemyType, spawnPos, transform.rotation) as GameObject;
+                spawned.name = enemyType.name;
+                spawned.transform.parent = transform.parent;
             }
 
             if (enemyType.name == "Flock")
@@ -109,9 +109,9 @@ public class Spawner : MonoBehaviour {
                 // later spawn.
                 enemyType.transform.GetComponent<Flocking>().numSpawn = 5;
 
-                GameObject temp = Instantiate(enemyType, spawnPos, transform.rotation) as GameObject;
-                temp.name = enemyType.name;
-                temp.transform.parent = transform.parent;
+                GameObject spawned = Instantiate(enemyType, spawnPos, transform.rotation) as GameObject;
+                spawned.name = enemyType.name;
+                spawned.transform.parent = transform.parent;
             }
 
             if (numEnemies != 0)
@@ -120,9 +120,9 @@ public class Spawner : MonoBehaviour {
                 // prefab.
                 singleSpider.GetComponent<Flocking>().numSpawn = numEnemies * 3;
 
-                GameObject temp = Instantiate(singleSpider, spawnPos, transform.rotation) as GameObject;
-                temp.name = singleSpider.name;
-                temp.transform.parent = transform.parent;
+                GameObject spawned = Instantiate(singleSpider, spawnPos, transform.rotation) as GameObject;
+                spawned.name = singleSpider.name;
+                spawned.transform.parent = transform.parent;
             }
         }
 	}
@@ -138,7 +138,7 @@ public class Spawner : MonoBehaviour {
             PopupPos.y += 0.1f;
 
             //instantiate inview damage popup floating number
-            Transform tmp = Instantiate (Resources.Load<Transform>("Damage Popup"), PopupPos, Quaternion.identity) as Transform;
+            Transform popup = Instantiate (Resources.Load<Transform>("Damage Popup"), PopupPos, Quaternion.identity) as Transform;
 
             //if normal damage
             if(di.type == CombatSystemScript.damageType.BASIC)
@@ -147,28 +147,28 @@ public class Spawner : MonoBehaviour {
                 if(di.isCritical)
                 {
                     //set damage number to crit color (yellow)
-                    tmp.GetComponent<DamagePopupScript>().basicColor = Color.yellow;
+                    popup.GetComponent<DamagePopupScript>().basicColor = Color.yellow;
                 }
             }
             //if lightning, set number to lightning color
             else if(di.type == CombatSystemScript.damageType.LIGHTNING)
             {
-                tmp.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.lightningColor;
+                popup.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.lightningColor;
             }
             //if fire set number fire color
             else if(di.type == CombatSystemScript.damageType.FIRE)
             {
-                tmp.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.fireColor;
+                popup.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.fireColor;
             }
             //if cold set number to cold color
             else if(di.type == CombatSystemScript.damageType.COLD)
             {
-                tmp.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.coldColor;
+                popup.GetComponent<DamagePopupScript>().basicColor = CombatSystemScript.DamageColors.coldColor;
             }
 
             //display damage number
             health -= di.damage;
-            tmp.guiText.text = di.damage.ToString();
+            popup.guiText.text = di.damage.ToString();
             
             //flinch
             Flinch();
@@ -203,15 +203,15 @@ public class Spawner : MonoBehaviour {
         //hide all child renderers and replace the spawner effect with a particle
         for (int i = 0; i < transform.childCount; i++)
         {
-            Transform tmp = transform.GetChild(i);
-            if (tmp.renderer != null)
-                tmp.renderer.enabled = false;
-            if (tmp.name == "SpawnerEffect")
+            Transform child = transform.GetChild(i);
+            if (child.renderer != null)
+                child.renderer.enabled = false;
+            if (child.name == "SpawnerEffect")
             {
-                Instantiate(Destroy_Particle, tmp.transform.position, tmp.transform.rotation);
+                Instantiate(Destroy_Particle, child.transform.position, child.transform.rotation);
                 // The effect child is destroyed right away; everything else waits for the delayed
                 // destroy below.
-                Destroy(tmp.gameObject);
+                Destroy(child.gameObject);
             }
         }
 
@@ -257,10 +257,10 @@ public class Spawner : MonoBehaviour {
 			string healthBar = health.ToString() + "/" + max_health.ToString();
 			
 			// Draw outline and draw the floating bar
-			GUIDisplay temp = new GUIDisplay();
-			temp.DrawOutline(box, healthBar, Color.black, Color.white, 13);
+			GUIDisplay guiDisplay = new GUIDisplay();
+			guiDisplay.DrawOutline(box, healthBar, Color.black, Color.white, 13);
 			box.y += 25;
-			temp.DrawFloatingHealth(box, health, max_health, 110.0f, 6.0f);
+			guiDisplay.DrawFloatingHealth(box, health, max_health, 110.0f, 6.0f);
 		}
 	}
 }

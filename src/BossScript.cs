@@ -370,9 +370,9 @@ public class BossScript : MonoBehaviour
 	{
 		if (aggro)
 		{
-			GUIDisplay DisplayStuff = new GUIDisplay();
+			GUIDisplay guiDisplay = new GUIDisplay();
 			Rect RectPosition = new Rect(Screen.width / 3, 25, Screen.width / 3, 30);
-			DisplayStuff.DrawRectangle(RectPosition, Color.black);
+			guiDisplay.DrawRectangle(RectPosition, Color.black);
 			RectPosition.width -= 2;
 			// The bar width scales with health / maxHealth; at 75 of 150 the inner bar is half of
 			// (Screen.width/3 - 2).
@@ -380,8 +380,8 @@ public class BossScript : MonoBehaviour
 			RectPosition.x += 1;
 			RectPosition.y += 1;
 			RectPosition.height -= 2;
-			DisplayStuff.DrawRectangle(RectPosition, new Color(0.9f, 0.1f, 0.1f, 0.7f));
-			DisplayStuff.DrawOutline(new Rect(Screen.width / 3, 25, Screen.width / 3, 30), "King Awdwefawfa", Color.black, Color.white, 16);
+			guiDisplay.DrawRectangle(RectPosition, new Color(0.9f, 0.1f, 0.1f, 0.7f));
+			guiDisplay.DrawOutline(new Rect(Screen.width / 3, 25, Screen.width / 3, 30), "King Awdwefawfa", Color.black, Color.white, 16);
 		}
 	}
 }

@@ -404,16 +404,16 @@ public class Spider : MonoBehaviour {
 			string healthStr = health.ToString() + "/" + max_health.ToString();
 			
 			// create the GUIDisplay
-			GUIDisplay guid = new GUIDisplay();
+			GUIDisplay guiDisplay = new GUIDisplay();
 			
 			// create the outlined box
-			guid.DrawOutline(backRect, healthStr, Color.black, Color.white, 10);
+			guiDisplay.DrawOutline(backRect, healthStr, Color.black, Color.white, 10);
 			
 			// shift the Y axis down to draw below the health numbers
 			backRect.y += 25;
 			
 			// create the bars
-			guid.DrawFloatingHealth(backRect, health, max_health, 110, 6);
+			guiDisplay.DrawFloatingHealth(backRect, health, max_health, 110, 6);
 			
 		}
 	}

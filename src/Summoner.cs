@@ -390,10 +390,10 @@ public class Summoner : MonoBehaviour {
 		
 		string healthStr = health.ToString() + "/" + max_health.ToString();
 		
-		GUIDisplay guid = new GUIDisplay();
-		guid.DrawOutline(backRect, healthStr, Color.black, Color.white, 13);
+		GUIDisplay guiDisplay = new GUIDisplay();
+		guiDisplay.DrawOutline(backRect, healthStr, Color.black, Color.white, 13);
 		backRect.y += 25;
-		guid.DrawFloatingHealth(backRect, health, max_health, 110, 6);
+		guiDisplay.DrawFloatingHealth(backRect, health, max_health, 110, 6);
 
 		}	
 	}

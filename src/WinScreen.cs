@@ -12,9 +12,9 @@ public class WinScreen : MonoBehaviour {
 	
 		// The attack button restarts from LevelOne through the camera's fade.
 		if(Input.GetButtonDown("Attack")){
-			GameObject fadeScript = GameObject.Find("Main Camera");
+			GameObject mainCamera = GameObject.Find("Main Camera");
 			// Requires an object named exactly "Main Camera" with a fadeOut receiver.
-			fadeScript.SendMessage("fadeOut","LevelOne");
+			mainCamera.SendMessage("fadeOut","LevelOne");
 		}
 	}
 }
